@@ -1,0 +1,9 @@
+namespace IMPluginInterface
+{
+    public class CheckboxSetting : Setting
+    {
+        public CheckboxSetting()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace IMPluginInterface
+{
+    public class ColorBrushSetting : Setting
+    {
+        public ColorBrushSetting()
+        {
+            
+        }
+    }
+}
