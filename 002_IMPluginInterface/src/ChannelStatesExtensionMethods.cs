@@ -10,7 +10,7 @@ namespace IMPluginInterface
     public static class ChannelStatesExtensionMethods
     {
         //lookup definition and return null if not defined
-        public static object SafeChannelLookup(this ChannelStates cs, string channel, object defaultValue = null)
+        public static dynamic SafeChannelLookup(this ChannelStates cs, string channel, object defaultValue = null)
         {
             object result;
             // A null channel makes TryGetValue throw rather than return defaultValue.
@@ -27,15 +27,14 @@ namespace IMPluginInterface
         //copy the channelstates
             // Probably not the most efficient way to do this,
             // but copies are only supposed to be made on program initialization
-        public static object Copy(this ChannelStates cs)
+        public static ChannelStates Copy(this ChannelStates cs)
         {
-            // Null in gives null out. The result is typed object, so callers must cast it back to
-            // ChannelStates.
+            // Null in gives null out.
             if (cs == null)
             {
                 return null;
             }
-            var newDict = new ChannelStates(cs.channelCustomizations);
+            var newDict = new ChannelStates(cs);
 
             //copy in values from source
             foreach (var key in cs.ToList())
