@@ -7,7 +7,7 @@ public class MacroTests
 {
     static bool WaitFor(System.Func<bool> condition)
     {
-        return SpinWait.SpinUntil(condition, 5000);
+        return StubFolder.waitFor(condition);
     }
 
     [Fact]

@@ -36,7 +36,7 @@ namespace XInput
     {
         private Controller controller;
         internal Thread inputListenerThread;
-        public DeviceState _pdeviceState;
+        public XInputDeviceState _pdeviceState;
         public XInputDevice(Controller controller)
         {
             this.controller = controller;
@@ -45,13 +45,13 @@ namespace XInput
             this.name = $"Player {(int)controller.UserIndex+1}";
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs("name"));
-            deviceState = new DeviceState();
+            deviceState = new XInputDeviceState();
         }
 
         /// <summary>
         /// Gets the device state.
         /// </summary>
-        public DeviceState deviceState { get; set; }
+        public XInputDeviceState deviceState { get; set; }
 
         /// <summary>
         /// The input report generated.
@@ -162,8 +162,8 @@ namespace XInput
                 try
                 {
                     Vibration controllerVibrationState = new Vibration();
-                    controllerVibrationState.LeftMotorSpeed = (ushort)Math.Round(state.SafeChannelLookup("SmallRumble", (double)0) * ushort.MaxValue);
-                    controllerVibrationState.RightMotorSpeed = (ushort)Math.Round(state.SafeChannelLookup("BigRumble", (double)0) * ushort.MaxValue);
+                    controllerVibrationState.LeftMotorSpeed = (ushort)Math.Round(state.SafeChannelLookup("BigRumble", (double)0) * ushort.MaxValue);
+                    controllerVibrationState.RightMotorSpeed = (ushort)Math.Round(state.SafeChannelLookup("SmallRumble", (double)0) * ushort.MaxValue);
                     controller.SetVibration(controllerVibrationState);
                 }
                 catch(Exception e)

@@ -6,7 +6,7 @@ namespace XInput
 {
     [CustomIcon(InputMapperIcon.IMIcons.XInput)]
     [CustomName("Xbox Controller")]
-    class XInputDeviceState : IGamepadState, IDeviceState, ICloneable, IBatteryState, IRumbleState
+    public class XInputDeviceState : IGamepadState, IDeviceState, ICloneable, IBatteryState, IRumbleState
     {
         [CustomName("A")]
         public bool FaceButton1 { get; set; }
