@@ -84,7 +84,8 @@ namespace DirectInput
         }
         public void init()
         {
-
+            WatcherThread = new Thread(WatcherWorker);
+            WatcherThread.Start();
         }
         
     }

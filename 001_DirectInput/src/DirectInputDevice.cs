@@ -227,11 +227,15 @@ namespace DirectInput
         }
 
         // Can run on the listener thread itself, through the error path or the Disposing handler.
-        // In that case Abort raises ThreadAbortException in that thread and ends the loop.
-        // Clearing listening first also stops the loop at its next check.
+        // In that case Abort raises ThreadAbortException in that thread and ends the loop, so the
+        // joystick is disposed first; its Disposing handlers take the device off the list. Clearing
+        // listening first also stops the loop at its next check, and makes the call from this
+        // device's own Disposing handler return at once.
         public void Dispose()
         {
+            if (!listening) return;
             listening = false;
+            joystick.Dispose();
             inputListenerThread.Abort();
         }
 
