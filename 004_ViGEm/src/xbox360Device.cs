@@ -1,7 +1,6 @@
 namespace ViGEm
 {
     using InputMapperIcons;
-    using InputMapperIcons.HelperClasses;
     using IMPluginInterface;
     using Nefarius.ViGEm.Client;
     using Nefarius.ViGEm.Client.Targets;
@@ -12,6 +11,7 @@ namespace ViGEm
     using System.Runtime.CompilerServices;
     using System.Windows;
     using System.Windows.Controls;
+    using XInput;
     using IMIcons = InputMapperIcons.InputMapperIcon.IMIcons;
 
     [CustomName("360 Controller"),
