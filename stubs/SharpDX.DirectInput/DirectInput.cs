@@ -39,7 +39,6 @@ namespace SharpDX.DirectInput
     public class DeviceObjectInstance
     {
         public int ObjectId { get; internal set; }
-        public string Name { get; internal set; }
     }
 
     public class EffectInfo
@@ -205,7 +204,7 @@ namespace SharpDX.DirectInput
         {
             var values = read();
             return axes.Where(values.ContainsKey)
-                .Select(axis => new DeviceObjectInstance { ObjectId = Array.IndexOf(axes, axis), Name = axis })
+                .Select(axis => new DeviceObjectInstance { ObjectId = Array.IndexOf(axes, axis) })
                 .ToList();
         }
 
