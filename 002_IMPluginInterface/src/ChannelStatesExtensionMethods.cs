@@ -34,17 +34,10 @@ namespace IMPluginInterface
             {
                 return null;
             }
-            var newDict = new ChannelStates(cs);
-
-            //copy in values from source
-            foreach (var key in cs.ToList())
-            {
-                // Values are copied by reference, so mutable channel values stay shared with the
-                // source. ToList takes a snapshot of the entries before copying.
-                newDict[key.Key] = key.Value;
-            }
-
-            return newDict;
+            // The copy constructor copies in the values from the source and shares its
+            // customizations. Values are copied by reference, so mutable channel values stay
+            // shared with the source.
+            return new ChannelStates(cs);
         }
     }
 }
