@@ -13,7 +13,7 @@ public class XInputTests
         using (var stub = new StubFolder())
         {
             stub.write("xinput-1.txt", "LeftThumbX=16384", "LeftThumbY=-32767", "RightTrigger=255",
-                "Buttons=A, DPadUp", "BatteryType=Alkaline", "BatteryLevel=Full");
+                "Buttons=A, DPadUp", "BatteryType=Nimh", "BatteryLevel=Full");
             var enumerator = new XInput.XInputEnumerator();
             try
             {

@@ -115,11 +115,11 @@ namespace XInput
                             workingState["BatteryLevel"] = (int)0;
                             break;
                     }
-                    if (batteryInfo.BatteryType.HasFlag(BatteryType.Alkaline) || batteryInfo.BatteryType.HasFlag(BatteryType.Nimh))
+                    if (batteryInfo.BatteryType == BatteryType.Alkaline || batteryInfo.BatteryType == BatteryType.Nimh)
                     {
                         workingState["BatteryState"] = BatteryState.Charging;
                     }
-                    if (batteryInfo.BatteryType.HasFlag(BatteryType.Wired))
+                    if (batteryInfo.BatteryType == BatteryType.Wired)
                     {
                         workingState["BatteryState"] = BatteryState.Wired;
                     }
