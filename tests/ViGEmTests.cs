@@ -44,6 +44,8 @@ public class ViGEmTests
                 pad.Dispose();
             }
             Assert.False(File.Exists(file));
+            Assert.False(pad.sendInputs(new ChannelStates()));
+            Assert.False(File.Exists(file));
         }
     }
 }

@@ -3,7 +3,8 @@
 // (devices/ when unset): a connected Xbox 360 pad is the file vigem-x360-<n>.txt, which each
 // report rewrites, and a rumble from a game is a vigem-x360-<n>.rumble file written with
 // LargeMotor= and SmallMotor= lines (0-255), which the pad takes away as it raises
-// FeedbackReceived.
+// FeedbackReceived. Once disconnected, the pad is off the bus: SendReport throws and writes
+// nothing, and its rumble file is no longer read.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -121,7 +122,9 @@ namespace Nefarius.ViGEm.Client.Targets
 
         void readRumble()
         {
-            var rumblePath = Path.ChangeExtension(path, ".rumble");
+            var pad = path;
+            if (pad == null) return;
+            var rumblePath = Path.ChangeExtension(pad, ".rumble");
             try
             {
                 var values = File.ReadAllLines(rumblePath).Select(line => line.Split(new[] { '=' }, 2))
@@ -139,13 +142,21 @@ namespace Nefarius.ViGEm.Client.Targets
         {
             var lines = new List<string> { "Buttons=" + (report.buttons == 0 ? "" : report.buttons.ToString()) };
             lines.AddRange(report.axes.Select(axis => axis.Key + "=" + axis.Value));
-            File.WriteAllLines(path, lines);
+            lock (this)
+            {
+                if (path == null) throw new InvalidOperationException("The pad is not plugged in.");
+                File.WriteAllLines(path, lines);
+            }
         }
 
         public void Disconnect()
         {
             rumbleWatcher?.Dispose();
-            File.Delete(path);
+            lock (this)
+            {
+                File.Delete(path);
+                path = null;
+            }
         }
     }
 }
