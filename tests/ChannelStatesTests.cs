@@ -15,10 +15,13 @@ public class ChannelStatesTests
         Assert.Equal("Button A", byType.channelCustomizations["A"].displayName);
         Assert.Equal(typeof(double), byType.channelCustomizations["X"].channelType);
         Assert.Equal(IMIcons.BLANK, byType.channelCustomizations["X"].icon);
+        Assert.False((bool)byType["A"]);
+        Assert.Equal(0.0, byObject["X"]);
 
         var fromList = new ChannelStates(typeof(TestDevice).GetChannelCustomizationInfo());
         Assert.NotSame(byType.channelCustomizations, fromList.channelCustomizations);
         Assert.Equal(2, fromList.channelCustomizations.Count);
+        Assert.Equal(2, fromList.Count);
         var twice = new[] { new DefineDeviceChannel(typeof(bool), "A"), new DefineDeviceChannel(typeof(bool), "A") };
         Assert.Throws<ArgumentException>(() => new ChannelStates(twice));
     }

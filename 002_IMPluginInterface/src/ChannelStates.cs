@@ -38,9 +38,10 @@ namespace IMPluginInterface
             //check static cache
             if (typeDefinedCache.ContainsKey(deviceType))
             {
-                // On a cache hit the instance shares the cached customizations and starts with no
-                // channel values.
+                // On a cache hit the instance shares the cached customizations and starts with
+                // each channel at its type's default value.
                 _channelCustomizations = typeDefinedCache[deviceType];
+                SetDefaultStates();
                 return;
             }
 
@@ -54,6 +55,7 @@ namespace IMPluginInterface
 
             //set the channel states
             _channelCustomizations = SetChannelStates(channelDefinitions);
+            SetDefaultStates();
 
             //add to static
             typeDefinedCache[deviceType] = _channelCustomizations;
@@ -64,6 +66,7 @@ namespace IMPluginInterface
         {
             // This constructor neither reads nor fills the per-type cache.
             _channelCustomizations = SetChannelStates(channelDefinitions);
+            SetDefaultStates();
         }
 
         //take customization info from a device object
@@ -78,6 +81,7 @@ namespace IMPluginInterface
             if (typeDefinedCache.ContainsKey(deviceObjectType))
             {
                 _channelCustomizations = typeDefinedCache[deviceObjectType];
+                SetDefaultStates();
                 return;
             }
             //get channel customization attributes
@@ -90,6 +94,7 @@ namespace IMPluginInterface
 
             //set the channel states
             _channelCustomizations = SetChannelStates(channelDefinitions);
+            SetDefaultStates();
 
             //add to static
             typeDefinedCache[deviceObjectType] = _channelCustomizations;
@@ -124,6 +129,15 @@ namespace IMPluginInterface
 
             //return state
             return stateDict;
+        }
+
+        //sets each customized channel to the default value of its type: false, 0.0, or null
+        void SetDefaultStates()
+        {
+            foreach (var channel in _channelCustomizations)
+            {
+                this[channel.Key] = channel.Value.channelType.IsValueType ? Activator.CreateInstance(channel.Value.channelType) : null;
+            }
         }
 
         /// <summary>
