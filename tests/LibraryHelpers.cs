@@ -42,12 +42,13 @@ public class TestTrigger : IIMTrigger
         set { triggered = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("isTriggered")); }
     }
     public event PropertyChangedEventHandler PropertyChanged;
-    public IIMTrigger CreateNewInstance() { return new TestTrigger(); }
+    public virtual IIMTrigger CreateNewInstance() { return new TestTrigger(); }
 }
 
 public class DeviceTrigger : TestTrigger, IIMDeviceReference
 {
     public string deviceID { get; set; }
+    public override IIMTrigger CreateNewInstance() { return new DeviceTrigger(); }
 }
 
 public class CountCommand : IIMIndependentCommand

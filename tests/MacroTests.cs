@@ -53,7 +53,9 @@ public class MacroTests
 
         macro.commands.Add(new MacroCommand());
         Assert.IsType<MacroCommand>(copy.commands[1]);
-        trigger.isTriggered = true;
+        Assert.NotSame(trigger, copy.triggers[0]);
+        macro.Dispose();
+        ((TestTrigger)copy.triggers[0]).isTriggered = true;
         Assert.True(WaitFor(() => ((CountCommand)copy.commands[0]).runs == 1));
     }
 
@@ -73,6 +75,11 @@ public class MacroTests
         var added = new DeviceTrigger();
         macro.triggers.Add(added);
         Assert.Equal("pad-1", added.deviceID);
+
+        var copy = macro.createNewInstance();
+        copy.linkDeviceToMacroChildren("pad-2");
+        Assert.Equal("pad-1", device.deviceID);
+        Assert.Equal("pad-2", ((DeviceTrigger)copy.triggers[1]).deviceID);
     }
 
     [Fact]

@@ -35,8 +35,7 @@ namespace IMPluginInterface
 
             foreach (IIMTrigger trigger in this.triggers)
             {
-                trigger.CreateNewInstance();
-                newInstance.triggers.Add(trigger);
+                newInstance.triggers.Add(trigger.CreateNewInstance());
             }
 
             foreach (IIMCommand command in this.commands)
@@ -59,8 +58,7 @@ namespace IMPluginInterface
                     newInstance.triggers.Clear();
                     foreach (IIMTrigger trigger in triggers)
                     {
-                        trigger.CreateNewInstance();
-                        newInstance.triggers.Add(trigger);
+                        newInstance.triggers.Add(trigger.CreateNewInstance());
                     }
 
                     triggers.CollectionChanged += (cs, ce) =>
@@ -69,8 +67,7 @@ namespace IMPluginInterface
                         newInstance.triggers.Clear();
                         foreach (IIMTrigger trigger in triggers)
                         {
-                            trigger.CreateNewInstance();
-                            newInstance.triggers.Add(trigger);
+                            newInstance.triggers.Add(trigger.CreateNewInstance());
                         }
                     };
                 }
@@ -104,8 +101,7 @@ namespace IMPluginInterface
                 newInstance.triggers.Clear();
                 foreach (IIMTrigger trigger in this.triggers)
                 {
-                    trigger.CreateNewInstance();
-                    newInstance.triggers.Add(trigger);
+                    newInstance.triggers.Add(trigger.CreateNewInstance());
                 }
             };
 

@@ -166,8 +166,7 @@ namespace IMPluginInterface
             newInstance.basicInfo = this.basicInfo;
 
             foreach (IIMTrigger trigger in this.triggers) {
-                trigger.CreateNewInstance();
-                newInstance.triggers.Add(trigger); 
+                newInstance.triggers.Add(trigger.CreateNewInstance()); 
             }
 
             foreach (IIMCommand command in this.commands)
@@ -188,8 +187,7 @@ namespace IMPluginInterface
                 {
                     newInstance.triggers.Clear();
                     foreach (IIMTrigger trigger in this.triggers) {
-                        trigger.CreateNewInstance();
-                        newInstance.triggers.Add(trigger); 
+                        newInstance.triggers.Add(trigger.CreateNewInstance()); 
                     }
 
                     this.triggers.CollectionChanged += (cs, ce) => 
@@ -197,8 +195,7 @@ namespace IMPluginInterface
                         newInstance.triggers.Clear();
                         foreach (IIMTrigger trigger in this.triggers)
                         {
-                            trigger.CreateNewInstance();
-                            newInstance.triggers.Add(trigger);
+                            newInstance.triggers.Add(trigger.CreateNewInstance());
                         }    
                     };
                 }
@@ -229,8 +226,7 @@ namespace IMPluginInterface
                 newInstance.triggers.Clear();
                 foreach (IIMTrigger trigger in this.triggers)
                 {
-                    trigger.CreateNewInstance();
-                    newInstance.triggers.Add(trigger);
+                    newInstance.triggers.Add(trigger.CreateNewInstance());
                 }     
             };
 
