@@ -88,9 +88,16 @@ public class MappingTests
 
         var collection = new AsyncObservableCollection<MappingOverride> { source };
         var synced = collection.CreateSyncedCollection();
-        Assert.Equal("LeftStickY", synced[0].MappingSource);
+        var discarded = synced[0];
+        Assert.Equal("LeftStickY", discarded.MappingSource);
         collection.Add(new MappingOverride { MappingSource = "B" });
         Assert.Equal("B", synced[1].MappingSource);
+        source.MappingSource = "C";
+        source.Connectors.Add(new AddConnector { config = 5.0 });
+        Assert.Equal("C", synced[0].MappingSource);
+        Assert.Equal(2, synced[0].Connectors.Count);
+        Assert.Equal("LeftStickY", discarded.MappingSource);
+        Assert.Single(discarded.Connectors);
     }
 
     [Fact]

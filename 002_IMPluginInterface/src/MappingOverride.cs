@@ -54,6 +54,11 @@ namespace IMPluginInterface
 
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Set on a copy by CreateNewInstance: takes the copy's handlers off its source mapping
+        /// </summary>
+        internal Action unhookSource;
     }
 
 
@@ -73,7 +78,7 @@ namespace IMPluginInterface
                 newInstance.Connectors.Add(newConnector);
             }
 
-            mapping.PropertyChanged += (s, e) =>
+            PropertyChangedEventHandler sourceChanged = (s, e) =>
             {
                 if(e.PropertyName == "MappingSource")
                 {
@@ -110,8 +115,10 @@ namespace IMPluginInterface
 
                 
             };
+            mapping.PropertyChanged += sourceChanged;
 
-            mapping.Connectors.CollectionChanged += (s, e) =>
+            var sourceConnectors = mapping.Connectors;
+            System.Collections.Specialized.NotifyCollectionChangedEventHandler connectorsChanged = (s, e) =>
             {
                 newInstance.Connectors.Clear();
 
@@ -120,6 +127,13 @@ namespace IMPluginInterface
                     var newConnector = connector.CreateNewInstance();
                     newInstance.Connectors.Add(newConnector);
                 }
+            };
+            sourceConnectors.CollectionChanged += connectorsChanged;
+
+            newInstance.unhookSource = () =>
+            {
+                mapping.PropertyChanged -= sourceChanged;
+                sourceConnectors.CollectionChanged -= connectorsChanged;
             };
 
             return newInstance;
@@ -137,6 +151,10 @@ namespace IMPluginInterface
 
             sourceMappingCollection.CollectionChanged += (s, e) => 
             {
+                foreach (var oldMapping in newCollection)
+                {
+                    oldMapping.unhookSource();
+                }
                 newCollection.Clear();
                 foreach (var mapping in sourceMappingCollection)
                 {
