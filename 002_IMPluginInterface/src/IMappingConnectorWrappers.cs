@@ -91,6 +91,7 @@ namespace IMPluginInterface
             object serializeableObject = null;
 
             if (value is System.Windows.Media.SolidColorBrush) { serializeableObject = new SerializableColorBrush(value as System.Windows.Media.SolidColorBrush); }
+            else if (value is System.Windows.Media.ImageBrush) { serializeableObject = new SerializableImageBrush(value as System.Windows.Media.ImageBrush); }
 
             JObject jo = JObject.FromObject(serializeableObject);
             jo.WriteTo(writer);

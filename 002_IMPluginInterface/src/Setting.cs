@@ -80,7 +80,7 @@ namespace IMPluginInterface
             get { return _Value; }
             set
             {
-                if ((dynamic)value != (dynamic)_Value)
+                if (!Equals(value, _Value))
                 {
                     _Value = value;
                     PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Value"));

@@ -70,7 +70,7 @@ namespace IMPluginInterface
 			}
         }
 
-		private string _Filter = "All Files(*.*)";
+		private string _Filter = "All Files(*.*)|*.*";
 		[Newtonsoft.Json.JsonIgnore]
 		public string Filter
 		{
