@@ -148,11 +148,11 @@ namespace XInput
 
                     if (inputReportGenerated != null)
                         inputReportGenerated(this, new DeviceStateArgs(workingState, prevState, false));
-                    Thread.Sleep(5);
                 }
                 catch
                 {
                 }
+                Thread.Sleep(5);
             }
         }
 

@@ -18,7 +18,7 @@ namespace XInput
 
         EventWaitHandle WatcherBlocker = new EventWaitHandle(false, EventResetMode.AutoReset);
         Thread WatcherThread;
-        bool watching;
+        volatile bool watching;
 
         Controller controller1 = new Controller(UserIndex.One);
         Controller controller2 = new Controller(UserIndex.Two);
@@ -29,6 +29,7 @@ namespace XInput
         {
             WatcherThread = new Thread(WatcherWorker);
             devices = new AsyncObservableCollection<IInputDevice>();
+            watching = true;
             WatcherThread.Start();
         }
 
@@ -39,7 +40,6 @@ namespace XInput
 
         private void WatcherWorker()
         {
-            watching = true;
             while (watching)
             {
                 IntervalDeviceEnumerator();
