@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using IMPluginInterface;
 using Xunit;
 
@@ -52,6 +54,16 @@ public class DirectInputTests
                 finder.Dispose();
             }
             Assert.Empty(finder.devices);
+
+            // Disposed at once after init, the watcher still stops; a few times, as it is a race.
+            for (int i = 0; i < 5; i++)
+            {
+                var early = new DirectInput.DeviceFinder();
+                early.init();
+                early.Dispose();
+                var watcher = (Thread)typeof(DirectInput.DeviceFinder).GetField("WatcherThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(early);
+                Assert.True(watcher.Join(5000));
+            }
         }
     }
 }

@@ -19,7 +19,7 @@ namespace DirectInput
         internal static AsyncObservableCollection<IInputDevice> sharedDevices { get; set; } = new AsyncObservableCollection<IInputDevice>();
         
         Thread WatcherThread;
-        bool Watching;
+        volatile bool Watching;
 
         internal static SharpDX.DirectInput.DirectInput dinput = new SharpDX.DirectInput.DirectInput();
         public AsyncObservableCollection<IInputDevice> devices
@@ -42,7 +42,6 @@ namespace DirectInput
         }
         void WatcherWorker()
         {
-            Watching = true;
             while (Watching)
             {
                 lookForDevices();
@@ -85,6 +84,7 @@ namespace DirectInput
         public void init()
         {
             WatcherThread = new Thread(WatcherWorker);
+            Watching = true;
             WatcherThread.Start();
         }
         
