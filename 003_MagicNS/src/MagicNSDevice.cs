@@ -74,7 +74,12 @@ namespace MagicNS {
 			while (!abortListener && !disposedValue) {
 				localLastState = localState.Copy();
 
-				if (device.FastRead(buffer) == HidDeviceData.ReadStatus.Success){
+				// Read under the device's lock, so that Dispose closes it only between reads.
+				var readStatus = HidDeviceData.ReadStatus.NotConnected;
+				lock(device) {
+					if (!abortListener) readStatus = device.FastRead(buffer);
+				}
+				if (readStatus == HidDeviceData.ReadStatus.Success){
 					localState["FaceButton1"]	= (buffer[1] & (1<<2)) != 0;
 					localState["FaceButton2"]	= (buffer[1] & (1<<1)) != 0;
 					localState["FaceButton3"]	= (buffer[1] & (1<<3)) != 0;
