@@ -54,7 +54,7 @@ namespace IMPluginInterface
             }
 
             //set the channel states
-            _channelCustomizations = SetChannelStates(channelDefinitions);
+            _channelCustomizations = BuildChannelCustomizations(channelDefinitions);
             SetDefaultStates();
 
             //add to static
@@ -65,7 +65,7 @@ namespace IMPluginInterface
         public ChannelStates(IEnumerable<IMPluginInterface.DefineDeviceChannel> channelDefinitions)
         {
             // This constructor neither reads nor fills the per-type cache.
-            _channelCustomizations = SetChannelStates(channelDefinitions);
+            _channelCustomizations = BuildChannelCustomizations(channelDefinitions);
             SetDefaultStates();
         }
 
@@ -93,7 +93,7 @@ namespace IMPluginInterface
             }
 
             //set the channel states
-            _channelCustomizations = SetChannelStates(channelDefinitions);
+            _channelCustomizations = BuildChannelCustomizations(channelDefinitions);
             SetDefaultStates();
 
             //add to static
@@ -107,19 +107,19 @@ namespace IMPluginInterface
 
         }
 
-        //iterates through channel definitions and sets the state
+        //iterates through channel definitions and builds their customization info
         //returns the customization dictionary
-        Dictionary<string, ChannelCustomizationInfo> SetChannelStates(IEnumerable<DefineDeviceChannel> channelDefinitions)
+        Dictionary<string, ChannelCustomizationInfo> BuildChannelCustomizations(IEnumerable<DefineDeviceChannel> channelDefinitions)
         {
-            //prepare for states
-            var stateDict = new Dictionary<string, ChannelCustomizationInfo>();
+            //prepare for customizations
+            var customizations = new Dictionary<string, ChannelCustomizationInfo>();
 
-            //set device states
+            //add each channel's customization
             foreach (var channelDefinition in channelDefinitions)
             {
                 // Keyed by the channel name. Two definitions with the same name, including ones
                 // inherited from a base class, make Add throw ArgumentException.
-                stateDict.Add(channelDefinition.channel, new ChannelCustomizationInfo(
+                customizations.Add(channelDefinition.channel, new ChannelCustomizationInfo(
                     channelDefinition.channelType,
                     channelDefinition.displayName,
                     channelDefinition.icon,
@@ -127,8 +127,8 @@ namespace IMPluginInterface
                 );
             }
 
-            //return state
-            return stateDict;
+            //return customizations
+            return customizations;
         }
 
         //sets each customized channel to the default value of its type: false, 0.0, or null
@@ -182,8 +182,8 @@ namespace IMPluginInterface
         /// <param name="description">Channel description</param>
         public ChannelCustomizationInfo(Type channelType, string displayName = "", InputMapperIcons.InputMapperIcon.IMIcons icon = InputMapperIcons.InputMapperIcon.IMIcons.Controller, string description = "")
         {
-            // The icon defaults to Controller here. SetChannelStates always passes the attribute's
-            // icon through, so channels declared without an icon end up BLANK.
+            // The icon defaults to Controller here. BuildChannelCustomizations always passes the
+            // attribute's icon through, so channels declared without an icon end up BLANK.
             this.displayName = displayName;
             this.icon = icon;
             this.description = description;
