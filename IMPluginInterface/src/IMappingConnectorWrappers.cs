@@ -13,10 +13,10 @@ namespace IMPluginInterface
         public InputMapperIcon.IMIcons icon { get; set; }
         public Type wrapperType { get; set; }
 
-        public MappingConnectorWrapper(Type commandType) { 
-            name = string.IsNullOrWhiteSpace(commandType.getCustomNameAttribute()) ? commandType.ToString() : commandType.getCustomNameAttribute();
-            icon = commandType.getCustomIconAttribute();
-            wrapperType = commandType;
+        public MappingConnectorWrapper(Type connectorType) { 
+            name = string.IsNullOrWhiteSpace(connectorType.getCustomNameAttribute()) ? connectorType.ToString() : connectorType.getCustomNameAttribute();
+            icon = connectorType.getCustomIconAttribute();
+            wrapperType = connectorType;
         }
         
     }
