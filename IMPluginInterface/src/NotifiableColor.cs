@@ -9,7 +9,7 @@ namespace IMPluginInterface
             get { return _A; }
             set
             {
-                if ((int?)value != (int?)_A)
+                if (value != _A)
                 {
                     _A = value;
                     PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("A"));
@@ -23,7 +23,7 @@ namespace IMPluginInterface
             get { return _R; }
             set
             {
-                if ((int?)value != (int?)_R)
+                if (value != _R)
                 {
                     _R = value;
                     PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("R"));
@@ -36,7 +36,7 @@ namespace IMPluginInterface
             get { return _G; }
             set
             {
-                if ((int?)value != (int?)_G)
+                if (value != _G)
                 {
                     _G = value;
                     PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("G"));
@@ -49,7 +49,7 @@ namespace IMPluginInterface
             get { return _B; }
             set
             {
-                if ((int?)value != (int?)_B)
+                if (value != _B)
                 {
                     _B = value;
                     PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("B"));
