@@ -118,7 +118,7 @@ namespace DirectInput
                 {
                     // Must be taken before the writes below, because it is passed to the host as
                     // the previous reading.
-                    dynamic empty = this.state.Copy();
+                    var previousState = this.state.Copy();
                     var state = this.joystick.GetCurrentState();
                     this.state["AccelerationX"] = state.AccelerationX / 1000.0;
                     this.state["AccelerationY"] = state.AccelerationY / 1000.0;
@@ -180,7 +180,7 @@ namespace DirectInput
                     this.state["Pov0Left"] = (state.PointOfViewControllers[0] >= 22500 && state.PointOfViewControllers[0] <= 31500);
                     // With no subscriber the reading is dropped. Otherwise the host receives the
                     // new state first and the copy taken before the update second.
-                    inputReportGenerated?.Invoke(this, new DeviceStateArgs(this.state, empty));
+                    inputReportGenerated?.Invoke(this, new DeviceStateArgs(this.state, previousState));
                 }
                 catch (Exception ex)
                 {
@@ -324,7 +324,7 @@ namespace DirectInput
         /// </summary>
         public object Clone()
         {
-            return this.MemberwiseClone() as DirectInputDeviceState;
+            return this.MemberwiseClone();
         }
     }
 }
