@@ -100,7 +100,7 @@ namespace XInput
                     switch (batteryInfo.BatteryLevel)
                     {
                         case BatteryLevel.Empty:
-                            workingState["BatteryLevel"] = (int)0;
+                            workingState["BatteryLevel"] = 0;
                             break;
                         case BatteryLevel.Low:
                             workingState["BatteryLevel"] = 0.33;
@@ -112,7 +112,7 @@ namespace XInput
                             workingState["BatteryLevel"] = 1;
                             break;
                         default:
-                            workingState["BatteryLevel"] = (int)0;
+                            workingState["BatteryLevel"] = 0;
                             break;
                     }
                     if (batteryInfo.BatteryType == BatteryType.Alkaline || batteryInfo.BatteryType == BatteryType.Nimh)
@@ -162,8 +162,8 @@ namespace XInput
                 try
                 {
                     Vibration controllerVibrationState = new Vibration();
-                    controllerVibrationState.LeftMotorSpeed = (ushort)Math.Round(state.SafeChannelLookup("BigRumble", (double)0) * ushort.MaxValue);
-                    controllerVibrationState.RightMotorSpeed = (ushort)Math.Round(state.SafeChannelLookup("SmallRumble", (double)0) * ushort.MaxValue);
+                    controllerVibrationState.LeftMotorSpeed = (ushort)Math.Round(state.SafeChannelLookup("BigRumble", 0.0) * ushort.MaxValue);
+                    controllerVibrationState.RightMotorSpeed = (ushort)Math.Round(state.SafeChannelLookup("SmallRumble", 0.0) * ushort.MaxValue);
                     controller.SetVibration(controllerVibrationState);
                 }
                 catch(Exception e)
