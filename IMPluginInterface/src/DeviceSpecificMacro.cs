@@ -40,8 +40,7 @@ namespace IMPluginInterface
 
             foreach (IIMCommand command in this.commands)
             {
-                var newCmd = command.CreateNewInstance();
-                newInstance.commands.Add(newCmd);
+                newInstance.commands.Add(command.CreateNewInstance());
             }
 
 
@@ -78,8 +77,7 @@ namespace IMPluginInterface
                     newInstance.commands.Clear();
                     foreach (IIMCommand command in this.commands)
                     {
-                        var newCmd = command.CreateNewInstance();
-                        newInstance.commands.Add(newCmd);
+                        newInstance.commands.Add(command.CreateNewInstance());
                     }
 
                     this.commands.CollectionChanged += (cs, ce) =>
@@ -88,8 +86,7 @@ namespace IMPluginInterface
                         newInstance.commands.Clear();
                         foreach (IIMCommand command in this.commands)
                         {
-                            var newCmd = command.CreateNewInstance();
-                            newInstance.commands.Add(newCmd);
+                            newInstance.commands.Add(command.CreateNewInstance());
                         }
                     };
                 }
@@ -111,8 +108,7 @@ namespace IMPluginInterface
                 newInstance.commands.Clear();
                 foreach (IIMCommand command in this.commands)
                 {
-                    var newCmd = command.CreateNewInstance();
-                    newInstance.commands.Add(newCmd);
+                    newInstance.commands.Add(command.CreateNewInstance());
                 }
             };
 

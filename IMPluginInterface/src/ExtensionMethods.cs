@@ -205,8 +205,7 @@ namespace IMPluginInterface
 
                     if (attribname == attributeName || attribname == attributeName + "Attribute")
                     {
-                        var value = attrib.ConstructorArguments[0];
-                        return value.Value;
+                        return attrib.ConstructorArguments[0].Value;
                     }
                 }
 
@@ -241,8 +240,7 @@ namespace IMPluginInterface
                 {
                     if (attribname == attributeName || attribname == attributeName + "Attribute")
                     {
-                        var value = attrib.ConstructorArguments[0];
-                        return value.Value;
+                        return attrib.ConstructorArguments[0].Value;
                     }
                 }
             }

@@ -171,8 +171,7 @@ namespace IMPluginInterface
 
             foreach (IIMCommand command in this.commands)
             {
-                var newCmd = command.CreateNewInstance();
-                newInstance.commands.Add(newCmd);
+                newInstance.commands.Add(command.CreateNewInstance());
             }
 
 
@@ -205,8 +204,7 @@ namespace IMPluginInterface
                     newInstance.commands.Clear();
                     foreach (IIMCommand command in this.commands)
                     {
-                        var newCmd = command.CreateNewInstance();
-                        newInstance.commands.Add(newCmd);
+                        newInstance.commands.Add(command.CreateNewInstance());
                     }
 
                     this.commands.CollectionChanged += (cs, ce) =>
@@ -214,8 +212,7 @@ namespace IMPluginInterface
                         newInstance.commands.Clear();
                         foreach (IIMCommand command in this.commands)
                         {
-                            var newCmd = command.CreateNewInstance();
-                            newInstance.commands.Add(newCmd);
+                            newInstance.commands.Add(command.CreateNewInstance());
                         }
                     };
                 }
@@ -235,8 +232,7 @@ namespace IMPluginInterface
                 newInstance.commands.Clear();
                 foreach (IIMCommand command in this.commands)
                 {
-                    var newCmd = command.CreateNewInstance();
-                    newInstance.commands.Add(newCmd);
+                    newInstance.commands.Add(command.CreateNewInstance());
                 }
             };
 

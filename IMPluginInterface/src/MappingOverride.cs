@@ -74,8 +74,7 @@ namespace IMPluginInterface
 
             foreach(var connector in mapping.Connectors)
             {
-                var newConnector = connector.CreateNewInstance();
-                newInstance.Connectors.Add(newConnector);
+                newInstance.Connectors.Add(connector.CreateNewInstance());
             }
 
             PropertyChangedEventHandler sourceChanged = (s, e) =>
@@ -97,8 +96,7 @@ namespace IMPluginInterface
 
                     foreach (var connector in mapping.Connectors)
                     {
-                        var newConnector = connector.CreateNewInstance();
-                        newInstance.Connectors.Add(newConnector);
+                        newInstance.Connectors.Add(connector.CreateNewInstance());
                     }
 
                     mapping.Connectors.CollectionChanged += (cs, ce) =>
@@ -107,8 +105,7 @@ namespace IMPluginInterface
 
                         foreach (var connector in mapping.Connectors)
                         {
-                            var newConnector = connector.CreateNewInstance();
-                            newInstance.Connectors.Add(newConnector);
+                            newInstance.Connectors.Add(connector.CreateNewInstance());
                         }
                     };
                 }
@@ -124,8 +121,7 @@ namespace IMPluginInterface
 
                 foreach (var connector in mapping.Connectors)
                 {
-                    var newConnector = connector.CreateNewInstance();
-                    newInstance.Connectors.Add(newConnector);
+                    newInstance.Connectors.Add(connector.CreateNewInstance());
                 }
             };
             sourceConnectors.CollectionChanged += connectorsChanged;
@@ -145,8 +141,7 @@ namespace IMPluginInterface
 
             foreach (var mapping in sourceMappingCollection)
             {
-                var newMapping = mapping.CreateNewInstance();
-                newCollection.Add(newMapping);
+                newCollection.Add(mapping.CreateNewInstance());
             }
 
             sourceMappingCollection.CollectionChanged += (s, e) => 
@@ -158,8 +153,7 @@ namespace IMPluginInterface
                 newCollection.Clear();
                 foreach (var mapping in sourceMappingCollection)
                 {
-                    var newMapping = mapping.CreateNewInstance();
-                    newCollection.Add(newMapping);
+                    newCollection.Add(mapping.CreateNewInstance());
                 }
             };
 
